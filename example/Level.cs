@@ -130,7 +130,7 @@ public static class Level
         return collider;
     }
 
-    // A blank placeholder sprite of that width, on a child object.
+    // A blank placeholder sprite on a child object.
     static SpriteRenderer Part(GameObject parent, float width)
     {
         var renderer = Make("Sprite", parent.transform.position, parent.transform).AddComponent<SpriteRenderer>();
@@ -138,7 +138,7 @@ public static class Level
         return renderer;
     }
 
-    // Adds a component and sets its serialized fields, given as name, value pairs.
+    // Adds a component and sets its serialized fields: name, value, ...
     static T Add<T>(GameObject go, params object[] fields) where T : Component
     {
         var component = go.AddComponent<T>();

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The scene is one per process: the tests run one at a time, in one class.
+// One scene a process: the tests run one at a time, in one class.
 public class JobTests
 {
     readonly StringWriter log_ = new StringWriter();
@@ -31,12 +31,12 @@ public class JobTests
 
     [Theory]
     [InlineData("P...E", true)]
-    [InlineData("P.#.E", false)]
+    [InlineData("P.#.E\n.....", false)]
     [InlineData("P.......E", false)]
     public void IdleEnemySpotsOnlyAPlayerInViewAndSight(string map, bool spotted)
     {
         Load(map, 0.1f);
-        Assert.Equal(spotted, One<BasicEnemyComp>().Velocity.x < 0);
+        Assert.Equal(spotted, One<BasicEnemyComp>().Velocity.magnitude > 0);
     }
 
     [Fact]
@@ -123,7 +123,9 @@ public class JobTests
         Assert.Equal(new Vector3(1, 20 * huge), events);
         Assert.Equal(1 / 3f, Bar().Last(r => r.enabled).size.x, 5);
         Assert.Equal(90f, One<BloodSplat>().transform.rotation.eulerAngles.z, 3);
-        Scene.Run(3.1f);
+        Scene.Run(2.9f);
+        Assert.NotNull(One<BloodSplat>());
+        Scene.Run(0.2f);
         Assert.Null(One<BloodSplat>());
     }
 
@@ -172,14 +174,14 @@ public class JobTests
     public void LockedDoorStaysShutAndBlocksTheNavmeshUntilUnlockedThenOpensWhileSomeoneIsInside()
     {
         Load("P.L..");
-        MoveTo(2.5f);
+        MoveTo(1.6f);
         var (open, navmesh) = (One<Animator>(), One<EnemyNavmesh>());
         Assert.Equal((false, 4.5f), (open.GetBool("open"), navmesh.NextGo(new Vector3(4.5f, 0.5f)).x));
         One<DoorComp>().Unlock();
         Scene.Run(0.2f);
         Assert.Equal(3.5f, navmesh.NextGo(new Vector3(4.5f, 0.5f)).x);
         MoveTo(0.5f);
-        MoveTo(2.5f);
+        MoveTo(1.6f);
         Assert.True(open.GetBool("open"));
         MoveTo(4.5f);
         Assert.False(open.GetBool("open"));

@@ -121,7 +121,6 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
     }
 
-    // Children keep their offset from the parent when it moves.
     public class Transform : Component
     {
         Vector3 local_;

@@ -20,7 +20,7 @@ namespace UnityEngine
         static int step_;
         static bool awake_;
 
-        // The layers by index, as Unity's Tags and Layers settings name them.
+        // Layer names by index, as in Unity's settings.
         public static string[] layers = ["Default"];
 
         public static void Clear()
@@ -132,7 +132,7 @@ namespace UnityEngine
             }
         }
 
-        // Calls the method of that name, private or public, as Unity's messages do.
+        // Calls the named method, private or public, as Unity's messages do.
         internal static void Send(Component component, string message, params object[] args)
         {
             for (var type = component.GetType(); type != null && !component.destroyed_; type = type.BaseType)
