@@ -50,7 +50,7 @@ public static class Level
             ['a'] = position => Add<AmmoPickup>(Trigger("AmmoPickup", position).gameObject, "type", "bullets", "amount", 10),
             ['G'] = position => Trigger("Goal", position).gameObject.AddComponent<GoalComp>()
         };
-        var rows = map.Replace("\r", "").Split('\n');
+        var rows = map.Split('\n');
         for (var row = 0; row < rows.Length; row++)
         {
             for (var x = 0; x < rows[row].Length; x++)

@@ -5,7 +5,7 @@ using Object = UnityEngine.Object;
 
 // The start: a demo level with one of each thing, run and printed as the scripts play it.
 Level.Load("#############\n#E...S......#\n#...........#\n#P.h.a.D.kLG#\n#############");
-var (time, player) = (0f, Object.FindObjectOfType<Player>());
+var (time, player) = (0f, Object.FindObjectsOfType<Player>()[0]);
 void Say(string what) => Console.WriteLine($"{time:0.0}s {what}");
 
 var enemies = Object.FindObjectsOfType<BasicEnemyComp>();

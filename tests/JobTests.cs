@@ -12,7 +12,7 @@ public class JobTests
 
     public JobTests() => Console.SetOut(log_);
 
-    static T One<T>() where T : Object => Object.FindObjectOfType<T>();
+    static T One<T>() where T : Object => Object.FindObjectsOfType<T>().FirstOrDefault();
 
     static void Load(string map, float seconds = 0)
     {
@@ -100,7 +100,7 @@ public class JobTests
     [Fact]
     public void ShooterHoldsFireWhileAWallBlocksTheShot()
     {
-        // The wall is clear of the line of sight, not of the bullet.
+        // The wall blocks the bullet, not the sight.
         Load("...P\n....\nS#..");
         var attacks = 0;
         One<BasicEnemyComp>().OnAttack.AddListener(() => attacks++);

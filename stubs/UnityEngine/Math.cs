@@ -11,7 +11,7 @@ namespace UnityEngine
 
         public Vector2(float x, float y) => (this.x, this.y) = (x, y);
 
-        public static Vector2 zero => new Vector2(0, 0);
+        public static Vector2 zero => default;
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => MathF.Sqrt(sqrMagnitude);
         public Vector2 normalized => magnitude > 0 ? this * (1 / magnitude) : zero;
@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public Vector3(float x, float y, float z = 0) => (this.x, this.y, this.z) = (x, y, z);
 
-        public static Vector3 zero => new Vector3(0, 0);
+        public static Vector3 zero => default;
         public static Vector3 one => new Vector3(1, 1, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => magnitude > 0 ? this * (1 / magnitude) : zero;
@@ -47,7 +47,7 @@ namespace UnityEngine
 
         public Vector3Int(int x, int y, int z = 0) => (this.x, this.y, this.z) = (x, y, z);
 
-        public static Vector3Int zero => new Vector3Int(0, 0);
+        public static Vector3Int zero => default;
 
         public static Vector3Int operator +(Vector3Int a, Vector3Int b) =>
             new Vector3Int(a.x + b.x, a.y + b.y, a.z + b.z);

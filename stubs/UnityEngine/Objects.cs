@@ -59,8 +59,6 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Scene.objects_.SelectMany(o => o.components_).OfType<T>().ToArray();
-
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     }
 
     public sealed class GameObject : Object
@@ -207,7 +205,6 @@ namespace UnityEngine.Events
         Action<T0> listeners_;
 
         public void AddListener(Action<T0> call) => listeners_ += call;
-        public void RemoveListener(Action<T0> call) => listeners_ -= call;
         public void Invoke(T0 arg0) => listeners_?.Invoke(arg0);
     }
 }

@@ -13,12 +13,11 @@ namespace UnityEngine
     {
         internal Vector2? target_;
 
-        public float mass = 1;
         public Vector2 velocity;
 
         public void MovePosition(Vector2 position) => target_ = position;
 
-        public void AddForce(Vector2 force, ForceMode2D mode) => velocity += force * (1 / mass);
+        public void AddForce(Vector2 force, ForceMode2D mode) => velocity += force;
     }
 
     public class Collider2D : Behaviour

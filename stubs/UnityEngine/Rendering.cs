@@ -20,7 +20,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool isPlaying { get; private set; }
+        public bool isPlaying;
 
         public void Play() => isPlaying = true;
     }
