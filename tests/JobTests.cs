@@ -65,14 +65,20 @@ public class JobTests
         Assert.Equal(1.5f, navmesh.NextGo(Vector3.one * 0.5f).y);
         Scene.Run(0.1f);
         Assert.Equal(1.5f, navmesh.NextGo(Vector3.one * 0.5f).x);
+        One<Player>().Hurt(100);
+        MoveTo(0.5f, 1.5f);
+        Scene.Run(0.4f);
+        Assert.Equal(1.5f, navmesh.NextGo(Vector3.one * 0.5f).x);
     }
 
     [Theory]
-    [InlineData(0.5f, 90)]
-    [InlineData(5.5f, 100)]
-    public void MeleeAttackHurtsAfterItsDelayOnlyAPlayerStillInReach(float playerX, float health)
+    [InlineData(0.5f, 90, 1.5f)]
+    [InlineData(5.5f, 100, 1.5f)]
+    [InlineData(0.5f, 100, 0.1f)]
+    public void MeleeAttackHurtsAfterItsDelayOnlyAPlayerStillInReach(float playerX, float health, float reach)
     {
         Load("PE....");
+        Scene.Set(One<BasicEnemyComp>(), "attackDistance", reach);
         var attacks = 0;
         One<BasicEnemyComp>().OnAttack.AddListener(() => attacks++);
         Scene.Run(0.1f);

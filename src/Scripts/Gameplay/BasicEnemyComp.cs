@@ -74,7 +74,8 @@ public class BasicEnemyComp : MonoBehaviour
         }
 
         attacking_ = true;
-        var player = CheckCirclePlayer(transform.position, attackDistance);
+        var player = CheckCirclePlayer(transform.position,
+            commenceAttackDistance);
         Direction = (player.transform.position - transform.position)
             .normalized;
         OnAttack.Invoke();

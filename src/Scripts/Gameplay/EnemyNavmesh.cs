@@ -137,6 +137,7 @@ public class EnemyNavmesh : MonoBehaviour
             if (!player.VisibleToAi)
             {
                 yield return UpdateInterval;
+                continue;
             }
             var start = tilemap_.WorldToCell(player.transform.position);
             if (sensor_[this[start]].Used)
