@@ -204,7 +204,7 @@ public class BasicEnemyComp : MonoBehaviour
 
     void UpdatePursue()
     {
-        Vector2 position = (Vector2)transform.position;
+        Vector2 position = transform.position;
         var playerForAttack = CheckCirclePlayer(position,
             commenceAttackDistance);
         if (playerForAttack != null && !attacking_)

@@ -173,7 +173,7 @@ public class EnemyNavmesh : MonoBehaviour
             var index = this[position];
             var center = tilemap_.CellToWorld(position) + Vector3.one * 0.5f;
             Gizmos.color = sensor_[index].Used ? Color.red : Color.green;
-            Gizmos.DrawLine(center, center + (Vector3)policy_[index].Direction);
+            Gizmos.DrawLine(center, center + policy_[index].Direction);
         }
     }
 }
