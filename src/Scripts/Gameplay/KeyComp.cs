@@ -35,8 +35,9 @@ public class KeyComp : MonoBehaviour
         player.AddKey(util_.GetColor());
         OnPickup.Invoke();
         collider_.enabled = false;
-        animator_.SetTrigger(Pickup1);
+        animator_.SetTrigger(PickupTrigger);
     }
 
-    private static readonly int Pickup1 = Animator.StringToHash("pickup");
+    private static readonly int PickupTrigger =
+        Animator.StringToHash("pickup");
 }
