@@ -244,10 +244,10 @@ public class BasicEnemyComp : MonoBehaviour
             target = EnemyNavmesh.Instance.NextGo(transform.position);
         }
 
-        Vector2 actual = target - position;
-        if (actual.magnitude > 0.01f)
+        Vector2 toTarget = target - position;
+        if (toTarget.magnitude > 0.01f)
         {
-            Direction = actual.normalized;
+            Direction = toTarget.normalized;
             Velocity = Direction * speed;
         }
         else
